@@ -535,7 +535,7 @@ public class AllSceneCtrl : MonoBehaviour
 		//验证
 		string _errMsg = string.Empty;
 		ResultCode _rc = SandSDKWrapper.ValidateLib(_regString, out _errMsg);
-		if(_rc == ResultCode.Success)
+		if(_rc == ResultCode.SUCCESS)
 		{
 			VerifySuccess();
 		}
@@ -1230,7 +1230,7 @@ public class AllSceneCtrl : MonoBehaviour
 		Random.InitState(System.DateTime.Now.Millisecond);
 		DG.Tweening.DOTween.Init(false, false, DG.Tweening.LogBehaviour.ErrorsOnly);
 
-		ResultCode _rc = ResultCode.Error;
+		ResultCode _rc = ResultCode.UNKNOWN_ERROR;
 		_rc = SandSDKWrapper.InitLib();
 		_rc = PS3EyeDetector.InitPS3eyeDriver();
 
@@ -1769,7 +1769,7 @@ public class AllSceneCtrl : MonoBehaviour
 		_appCodeStr = m_registerInputField.text;
 
 		ResultCode _rc = SandSDKWrapper.ValidateLib(_appCodeStr, out _errorMsgStr);
-		if(_rc == ResultCode.Success)
+		if(_rc == ResultCode.SUCCESS)
 		{
 			// The code is written only after a successful check. OpenOrCreate does not shorten the
 			// file, so a longer older code may stay on later lines, but ReadReg reads only the

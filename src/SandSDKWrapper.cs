@@ -593,6 +593,17 @@ public class SandSDKWrapper : MonoBehaviour {
 		DETECTION_COLOR_BLOCK_ADAPTIVE = 0x0041,
 		DETECTION_LIGHT_TRACKER = 0x0080,
 	};
+
+	/// <summary>
+	/// Detection kinds the samples OR together into Config.detectionType: finger touch and the touch
+	/// point tracker together make DETECTION_OCCLUSION_ENVELOPE.
+	/// </summary>
+	public enum DetectionType
+	{
+		FINGER_TOUCH = DETECT_FLAG.DETECTION_OCCLUSION_ENCLOSURE,
+		TOUCH_POINT_TRACKER = DETECT_FLAG.DETECTION_OCCLUSION_ENVELOPE & ~DETECT_FLAG.DETECTION_OCCLUSION_ENCLOSURE,
+		LIGHT_TRACKER = DETECT_FLAG.DETECTION_LIGHT_TRACKER,
+	};
 	/// <summary>
 	/// These values fix the array lengths in the marshalled structs and must match the sizes the
 	/// native side uses.

@@ -1,4 +1,4 @@
-using SandSDKWrapper;
+using static SandSDKWrapper;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;

@@ -27,6 +27,20 @@ public class UIMain : MonoBehaviour
 	/// <summary>
 	/// JsonUtility writes and reads only serializable types with public fields.
 	/// </summary>
+	/// <summary>
+	/// Sensor 0 is the Kinect V2 depth sensor (sensor 1 is the PS3Eye).
+	/// </summary>
+	public enum SENSOR_DEVICES {
+		KINECTV2 = 0
+	}
+
+	/// <summary>
+	/// Map mode 2 is the only mode with a module (see Sandbox).
+	/// </summary>
+	public enum MAP_MODE {
+		REALSAND = 2
+	}
+
 	[System.Serializable]
 	public class Settings {
 		public int mapMode;
