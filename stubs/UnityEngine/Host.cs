@@ -75,6 +75,7 @@ namespace UnityEngine
 			World.Clear();
 			SceneManagement.SceneManager.Clear();
 			Input.Clear();
+			Display.Reset();
 			Time.timeScale = 1f;
 			Time.time = 0;
 			QuitRequested = false;
