@@ -1315,10 +1315,11 @@ public class AllSceneCtrl : MonoBehaviour
 					_inputLs[_i] = new Circle[_targetNum];
 
 					//压入探测器数据
+					int _kept = 0;
 					for(int _j = 0;_j < _targetNum;_j++)
 					{
-                        // Points outside the 0..1 camera frame are skipped, which leaves their
-                        // array slot unset.
+                        // Points outside the 0..1 camera frame are dropped; the array is cut to
+                        // the points kept below.
                         if (_result.oclusionResult[0].envelope[_j].x < 0f ||
                             _result.oclusionResult[0].envelope[_j].x > 1f ||
                             _result.oclusionResult[0].envelope[_j].y < 0f ||
@@ -1326,8 +1327,9 @@ public class AllSceneCtrl : MonoBehaviour
                         {
                             continue;
                         }
-						_inputLs[_i][_j] = CaculateInputByCameraIndex(_result.oclusionResult[0].envelope[_j], _i);
+						_inputLs[_i][_kept++] = CaculateInputByCameraIndex(_result.oclusionResult[0].envelope[_j], _i);
 					}
+					System.Array.Resize(ref _inputLs[_i], _kept);
 				}
 			}
 		}
