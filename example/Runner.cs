@@ -38,6 +38,8 @@ namespace Example
 		/// <summary>Runs each line until quit or the end of input; both quit the application.</summary>
 		public void Run(TextReader input)
 		{
+			// The first frame shows before the user can act.
+			Host.Step();
 			string line;
 			while (!Host.QuitRequested && (line = input.ReadLine()) != null)
 			{

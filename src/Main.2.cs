@@ -75,6 +75,13 @@ public class DefaultModule {
 
 public class FruitSceneManager : SceneBase
 {
+    protected override void Start()
+    {
+        base.Start();
+        // The countdown follows the orientation saved in the manager, not the scene's own.
+        ReSetOrientationByPlayer();
+    }
+
     public bool OnGameEnd()
     {
         // Ending the game starts the next one through the same scene controller call.
