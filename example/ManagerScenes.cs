@@ -43,8 +43,8 @@ namespace Example
 		}
 
 		/// <summary>
-		/// SceneManagerCanvas: the menu under UiPanel (hidden by Init until the check passes), SettingPanel under
-		/// UiPanel, the registration controls and the four countdown displays as the canvas's own children (the canvas
+		/// SceneManagerCanvas and UiPanel: the menu under UiPanel (hidden by Init until the check passes), SettingPanel
+		/// under UiPanel, the registration controls and the four countdown displays as the canvas's own children (the canvas
 		/// outlives the Manager scene and shows the countdown in the game scenes). Everything starts active, because
 		/// Init finds it with GameObject.Find before hiding the panels.
 		/// </summary>
@@ -59,7 +59,8 @@ namespace Example
 			ctrl.m_emptySceneName = Empty;
 			ctrl.m_managerSceneName = Manager;
 
-			GameObject panel = Ui(canvas, "UiPanel");
+			// The menu is a scene object of its own: it goes with the Manager scene when the games start.
+			GameObject panel = Ui(null, "UiPanel");
 			GameObject scroll = Ui(panel, "UiScrollView");
 			scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(800f, 600f);
 			GameObject viewport = Ui(scroll, "UiViewport");

@@ -145,7 +145,7 @@ namespace Example
 			else if (go.GetComponent<Toggle>() is Toggle g) value = " isOn=" + g.isOn;
 			else if (go.GetComponent<Slider>() is Slider s) value = " value=" + s.value.ToString(CultureInfo.InvariantCulture);
 			else if (go.GetComponent<Dropdown>() is Dropdown d) value = " value=" + d.value;
-			else if (go.GetComponentInChildren<Text>(true) is Text c) value = " text=\"" + c.text + "\"";
+			else if (go.GetComponent<Button>() != null && go.GetComponentInChildren<Text>(true) is Text c) value = " text=\"" + c.text + "\"";
 			return name + ": active=" + go.activeInHierarchy + value;
 		}
 	}
