@@ -1,6 +1,6 @@
 /*
  * Stand-in for the SandSDK tracking library and its camera capture (a device): only the functions
- * that SandSDKWrapper.cs declares. Detectors are handles with their size and type; config and
+ * that SandSDKWrapper's methods call. Detectors are handles with their size and type; config and
  * camera properties are kept per handle and given back; Run/Stop mark a detector running.
  *
  * Touches come from a text file named by the environment variable SANDSDK_TOUCH_FILE, re-read on
@@ -23,7 +23,7 @@
  *
  * Everything else answers as a device with nothing in view: passive depth results hold no tools or
  * terrain, colour blocks are all unused (status -1), no colour calibration positions, colour
- * calibration and DetectKC find nothing (OPERATION_ERROR), the skin wrap scans nothing.
+ * calibration and DetectKC find nothing (OPERATION_ERROR).
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -108,8 +108,6 @@ typedef struct {
     int runWidth, runHeight, fps, camIdx;
     char usbPath[256];
     int detected;       /* depth frames given to Detect */
-    int templates;      /* skin wrap templates loaded */
-    int wrapping;
     Config config;
     CameraProperty prop;
 } Detector;
@@ -591,60 +589,4 @@ int DoColorCalibration(int colorType, unsigned int pIP)
     if (!d->running)
         return INVALID_CALLING;
     return OPERATION_ERROR; /* no colour block in view to calibrate on */
-}
-
-/* ---- skin wrap (scanning a coloured template) ---- */
-
-int ApiLoadWrapTemplate(const char *filepath, unsigned int pIP)
-{
-    Detector *d;
-    int rc = lookup(pIP, &d);
-    FILE *f;
-    if (rc != SUCCESS)
-        return rc;
-    if (filepath == NULL || filepath[0] == '\0')
-        return INVALID_PARAMETER;
-    if ((f = fopen(filepath, "rb")) == NULL)
-        return FILE_ACCESS_ERROR;
-    fclose(f);
-    d->templates++;
-    return SUCCESS;
-}
-
-int ApiClearWrapTemplate(unsigned int pIP)
-{
-    Detector *d;
-    int rc = lookup(pIP, &d);
-    if (rc != SUCCESS)
-        return rc;
-    d->templates = 0;
-    d->wrapping = 0;
-    return SUCCESS;
-}
-
-int ApiStartWrap(void *pTex, unsigned int pIP)
-{
-    Detector *d;
-    int rc = lookup(pIP, &d);
-    if (rc != SUCCESS)
-        return rc;
-    if (pTex == NULL)
-        return INVALID_PARAMETER;
-    if (d->templates == 0)
-        return INVALID_CALLING;
-    d->wrapping = 1;
-    return SUCCESS;
-}
-
-int ApiGetWrapResult(void *pTex, unsigned int pIP)
-{
-    Detector *d;
-    int rc = lookup(pIP, &d);
-    if (rc != SUCCESS)
-        return rc;
-    if (pTex == NULL)
-        return INVALID_PARAMETER;
-    if (!d->wrapping)
-        return INVALID_CALLING;
-    return OPERATION_ERROR; /* no template in view: nothing scanned, pTex untouched */
 }

@@ -20,16 +20,3 @@ int Api_Validate(const char *code, char *codeOut, const char *randCode, char *ra
         randCodeOut[0] = '\0';
     return NOT_VALIDATED;
 }
-
-/* Nothing is validated, so there is no cursor vector to give: the result buffer is not touched. */
-int Api_GetCursorVec(void *result)
-{
-    (void)result;
-    return NOT_VALIDATED;
-}
-
-/* Nothing to release. */
-int Api_Finalize(void)
-{
-    return 0;
-}
