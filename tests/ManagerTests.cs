@@ -4,7 +4,6 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,21 +14,12 @@ namespace Tests
 {
 	public class ManagerTests : SceneTest
 	{
-		// The SDK stand-in reads getenv: the process environment must be set through libc.
-		[DllImport("libc", EntryPoint = "setenv")] static extern int SetEnv(string name, string value, int overwrite);
-
 		readonly string m_touchFile;
 
 		public ManagerTests()
 		{
 			m_touchFile = Path.Combine(Persistent, "touches.txt");
-			SetEnv("SANDSDK_TOUCH_FILE", m_touchFile, 1);
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			SetEnv("SANDSDK_TOUCH_FILE", "", 1);
+			NativeEnv("SANDSDK_TOUCH_FILE", m_touchFile);
 		}
 
 		string RunDataPath => Path.Combine(Data, "StreamingAssets", "Xml", "RunData.xml");
@@ -382,6 +372,19 @@ namespace Tests
 			Do("click UiExitButton");
 			Assert.True(Host.QuitRequested);
 			Assert.Equal(("77", "1"), (Saved("LightThreshold"), Saved("Orientation")));
+			Assert.Equal(0, Host.ExceptionCount);
+		}
+
+		[Theory] // jobs 10 and 11
+		[InlineData("AdjustButton", "MainScene")]
+		[InlineData("TwoDisplayAdjButton", "TwinProjector")]
+		[InlineData("ThreeDisplayAdjButton", "TriProjector")]
+		public void AdjustButtons_SaveTheRunDataAndLoadTheirScene(string button, string scene)
+		{
+			StartBehindLicence();
+			Do("type UiTimeInputField 2", "click " + button, "frames 2");
+			Assert.Equal(scene, Host.ActiveScene);
+			Assert.Equal(("120", "0"), (Saved("GameTime"), Saved("Choose")));
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
