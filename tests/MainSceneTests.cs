@@ -361,7 +361,7 @@ namespace Tests
 		{
 			Load(1);
 			ShowOverlay();
-			Do("type PanelPS3Eye/InputFieldGain 90", "type PanelPS3Eye/InputFieldSharpness 64", "type PanelPS3Eye/InputFieldExposure 250", "frames 1");
+			Do("type PanelPS3Eye/InputFieldGain 64", "type PanelPS3Eye/InputFieldSharpness 90", "type PanelPS3Eye/InputFieldExposure 250", "frames 1");
 			Assert.Contains("text=\"63\"", Show("PanelPS3Eye/InputFieldGain"));
 			Assert.Contains("text=\"63\"", Show("PanelPS3Eye/InputFieldSharpness"));
 			Assert.Equal((63, 63, 250), ((int)PS3EyeDocument.getGain(0), (int)PS3EyeDocument.getSharpness(0), (int)PS3EyeDocument.getExposure(0)));
