@@ -30,7 +30,7 @@ namespace Example
 			var canvas = new GameObject("MainCanvas", typeof(RectTransform), typeof(CanvasGroup), typeof(UIMain), typeof(UIPS3Eye), typeof(UIKinect));
 			Dropdown(canvas, "DropdownMode", "模式 0", "模式 1", "真实沙盘");
 			Dropdown(canvas, "DropdownSensor", "Kinect V2", "PS3Eye");
-			Label(Ui(canvas, "ButtonFPS", typeof(Button)), string.Empty);
+			Label(Scenes.Ui(canvas, "ButtonFPS", typeof(Button)), string.Empty);
 			BuildPanelPS3Eye(canvas);
 			BuildPanelKinect(canvas);
 
@@ -64,45 +64,45 @@ namespace Example
 
 		static void BuildPanelPS3Eye(GameObject canvas)
 		{
-			GameObject panel = Ui(canvas, "PanelPS3Eye");
+			GameObject panel = Scenes.Ui(canvas, "PanelPS3Eye");
 			Dropdown(panel, "DropdownPS3Eye");
 			Dropdown(panel, "DropdownCamLoc", Locations());
 			Zoom(panel);
-			Ui(panel, "ToggleAutoGain", typeof(Toggle));
-			Ui(panel, "ToggleAutoWhiteBalance", typeof(Toggle));
-			Ui(panel, "ToggleUpDown", typeof(Toggle));
-			Ui(panel, "ToggleLeftRight", typeof(Toggle));
+			Scenes.Ui(panel, "ToggleAutoGain", typeof(Toggle));
+			Scenes.Ui(panel, "ToggleAutoWhiteBalance", typeof(Toggle));
+			Scenes.Ui(panel, "ToggleUpDown", typeof(Toggle));
+			Scenes.Ui(panel, "ToggleLeftRight", typeof(Toggle));
 			foreach (string field in new[] { "Gain", "Exposure", "Sharpness", "Contrast", "Brightness", "Hue", "RedBalance", "BlueBalance", "GreenBalance" })
 			{
-				Ui(panel, "InputField" + field, typeof(InputField));
+				Scenes.Ui(panel, "InputField" + field, typeof(InputField));
 			}
 			foreach (string button in new[] { "ButtonRotate", "ButtonReset", "ButtonOK", "ButtonCalibrateTL", "ButtonCalibrateTR", "ButtonCalibrateBL", "ButtonCalibrateBR" })
 			{
-				Ui(panel, button, typeof(Button));
+				Scenes.Ui(panel, button, typeof(Button));
 			}
 		}
 
 		static void BuildPanelKinect(GameObject canvas)
 		{
-			GameObject panel = Ui(canvas, "PanelKinect");
+			GameObject panel = Scenes.Ui(canvas, "PanelKinect");
 			// Capture distances in millimetres, within the sensor's reliable 500..4000.
 			Slider(panel, "SliderMin", 500, 4000);
 			Slider(panel, "SliderMax", 500, 4000);
-			Label(Ui(panel, "InputFieldMin", typeof(Button)), string.Empty);
-			Label(Ui(panel, "InputFieldMax", typeof(Button)), string.Empty);
+			Label(Scenes.Ui(panel, "InputFieldMin", typeof(Button)), string.Empty);
+			Label(Scenes.Ui(panel, "InputFieldMax", typeof(Button)), string.Empty);
 			Zoom(panel);
-			Ui(panel, "ToggleUpDown", typeof(Toggle));
-			Ui(panel, "ToggleLeftRight", typeof(Toggle));
-			Ui(panel, "ButtonReset", typeof(Button));
-			Ui(panel, "ButtonOK", typeof(Button));
-			Ui(panel, "ButtonMarkMap", typeof(Button));
+			Scenes.Ui(panel, "ToggleUpDown", typeof(Toggle));
+			Scenes.Ui(panel, "ToggleLeftRight", typeof(Toggle));
+			Scenes.Ui(panel, "ButtonReset", typeof(Button));
+			Scenes.Ui(panel, "ButtonOK", typeof(Button));
+			Scenes.Ui(panel, "ButtonMarkMap", typeof(Button));
 		}
 
 		/// <summary>The zoom slider (the camera's z offset towards the view) and its readout button.</summary>
 		static void Zoom(GameObject panel)
 		{
 			Slider(panel, "SliderZoom", 0, 150);
-			Label(Ui(panel, "InputFieldZoom", typeof(Button)), string.Empty);
+			Label(Scenes.Ui(panel, "InputFieldZoom", typeof(Button)), string.Empty);
 		}
 
 		static string[] Locations()
@@ -112,16 +112,9 @@ namespace Example
 			return names.ToArray();
 		}
 
-		static GameObject Ui(GameObject parent, string name, params Type[] components)
-		{
-			var types = new List<Type> { typeof(RectTransform) };
-			types.AddRange(components);
-			return Scenes.Child(parent, name, types.ToArray());
-		}
-
 		static Text Label(GameObject parent, string text)
 		{
-			Text label = Ui(parent, "Text", typeof(Text)).GetComponent<Text>();
+			Text label = Scenes.Ui(parent, "Text", typeof(Text)).GetComponent<Text>();
 			label.text = text;
 			return label;
 		}
@@ -129,7 +122,7 @@ namespace Example
 		/// <summary>A dropdown with its options and a caption label showing the chosen one.</summary>
 		static void Dropdown(GameObject parent, string name, params string[] options)
 		{
-			Dropdown dropdown = Ui(parent, name, typeof(Dropdown)).GetComponent<Dropdown>();
+			Dropdown dropdown = Scenes.Ui(parent, name, typeof(Dropdown)).GetComponent<Dropdown>();
 			dropdown.captionText = Label(dropdown.gameObject, string.Empty);
 			dropdown.captionText.name = "Label";
 			dropdown.AddOptions(new List<string>(options));
@@ -137,7 +130,7 @@ namespace Example
 
 		static void Slider(GameObject parent, string name, float min, float max)
 		{
-			Slider slider = Ui(parent, name, typeof(Slider)).GetComponent<Slider>();
+			Slider slider = Scenes.Ui(parent, name, typeof(Slider)).GetComponent<Slider>();
 			slider.maxValue = max;
 			slider.minValue = min;
 		}

@@ -34,14 +34,6 @@ namespace Example
 			});
 		}
 
-		static GameObject Ui(GameObject parent, string name, params System.Type[] components)
-		{
-			var all = new System.Type[components.Length + 1];
-			all[0] = typeof(RectTransform);
-			components.CopyTo(all, 1);
-			return Scenes.Child(parent, name, all);
-		}
-
 		/// <summary>
 		/// SceneManagerCanvas and UiPanel: the menu under UiPanel (hidden by Init until the check passes), SettingPanel
 		/// under UiPanel, the registration controls and the four countdown displays as the canvas's own children (the canvas
@@ -60,57 +52,57 @@ namespace Example
 			ctrl.m_managerSceneName = Manager;
 
 			// The menu is a scene object of its own: it goes with the Manager scene when the games start.
-			GameObject panel = Ui(null, "UiPanel");
-			GameObject scroll = Ui(panel, "UiScrollView");
+			GameObject panel = Scenes.Ui(null, "UiPanel");
+			GameObject scroll = Scenes.Ui(panel, "UiScrollView");
 			scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(800f, 600f);
-			GameObject viewport = Ui(scroll, "UiViewport");
-			Ui(viewport, "UiContent");
+			GameObject viewport = Scenes.Ui(scroll, "UiViewport");
+			Scenes.Ui(viewport, "UiContent");
 
-			Ui(panel, "ShowSetPanelButton", typeof(Button));
-			Ui(panel, "UiSelectToggle", typeof(Toggle));
+			Scenes.Ui(panel, "ShowSetPanelButton", typeof(Button));
+			Scenes.Ui(panel, "UiSelectToggle", typeof(Toggle));
 			foreach (string b in new[] { "UiInputButton", "AdjustButton", "TwoDisplayAdjButton", "ThreeDisplayAdjButton", "UiExitButton" })
 			{
-				Ui(panel, b, typeof(Button));
+				Scenes.Ui(panel, b, typeof(Button));
 			}
-			Ui(panel, "UiTimeInputField", typeof(InputField));
-			Ui(panel, "UiCountInputField", typeof(InputField));
+			Scenes.Ui(panel, "UiTimeInputField", typeof(InputField));
+			Scenes.Ui(panel, "UiCountInputField", typeof(InputField));
 
 			// The seven group toggles are one toggle group: turning one on turns the others off.
 			ToggleGroup group = panel.AddComponent<ToggleGroup>();
 			foreach (string g in new[] { "Ground", "Wall", "Slide", "Trampoline", "Sand", "RC", "Displays" })
 			{
-				Ui(panel, "Ui" + g + "Toggle", typeof(Toggle)).GetComponent<Toggle>().group = group;
+				Scenes.Ui(panel, "Ui" + g + "Toggle", typeof(Toggle)).GetComponent<Toggle>().group = group;
 			}
 
-			GameObject settings = Ui(panel, "SettingPanel");
-			GameObject threshold = Ui(settings, "LightThrshold");
-			GameObject slider = Ui(threshold, "LightThresholdSlider", typeof(Slider));
+			GameObject settings = Scenes.Ui(panel, "SettingPanel");
+			GameObject threshold = Scenes.Ui(settings, "LightThrshold");
+			GameObject slider = Scenes.Ui(threshold, "LightThresholdSlider", typeof(Slider));
 			Slider s = slider.GetComponent<Slider>();
 			s.minValue = 0f;
 			s.maxValue = 255f;
 			s.wholeNumbers = true;
-			GameObject handle = Ui(Ui(slider, "Handle Slide Area"), "Handle", typeof(Image));
-			Ui(handle, "LightThresholdText", typeof(Text));
-			Ui(Ui(settings, "Orientation"), "OrientationToggle", typeof(Toggle));
+			GameObject handle = Scenes.Ui(Scenes.Ui(slider, "Handle Slide Area"), "Handle", typeof(Image));
+			Scenes.Ui(handle, "LightThresholdText", typeof(Text));
+			Scenes.Ui(Scenes.Ui(settings, "Orientation"), "OrientationToggle", typeof(Toggle));
 
-			Ui(canvas, "TimeText_Landscape", typeof(Text));
-			Ui(canvas, "TimeImage_Landscape", typeof(Image));
-			Ui(canvas, "TimeText_Portrait", typeof(Text));
-			Ui(canvas, "TimeImage_Portrait", typeof(Image));
+			Scenes.Ui(canvas, "TimeText_Landscape", typeof(Text));
+			Scenes.Ui(canvas, "TimeImage_Landscape", typeof(Image));
+			Scenes.Ui(canvas, "TimeText_Portrait", typeof(Text));
+			Scenes.Ui(canvas, "TimeImage_Portrait", typeof(Image));
 
-			Ui(canvas, "RegisterText", typeof(Text));
-			Ui(canvas, "RegisterImage", typeof(Image));
-			Ui(canvas, "RegisterButton", typeof(Button));
-			Ui(canvas, "RegisterInputField", typeof(InputField));
-			Ui(canvas, "RegisterErrorImage", typeof(Image));
+			Scenes.Ui(canvas, "RegisterText", typeof(Text));
+			Scenes.Ui(canvas, "RegisterImage", typeof(Image));
+			Scenes.Ui(canvas, "RegisterButton", typeof(Button));
+			Scenes.Ui(canvas, "RegisterInputField", typeof(InputField));
+			Scenes.Ui(canvas, "RegisterErrorImage", typeof(Image));
 		}
 
 		/// <summary>A scene-list row: the thumbnail (its height spaces the rows) and the tick box, both under the root.</summary>
 		static void BuildUiItem(GameObject root)
 		{
-			GameObject image = Ui(root, "UiItemImage", typeof(RawImage));
+			GameObject image = Scenes.Ui(root, "UiItemImage", typeof(RawImage));
 			image.GetComponent<RectTransform>().sizeDelta = new Vector2(160f, 100f);
-			Ui(root, "UiItemToggle", typeof(Toggle));
+			Scenes.Ui(root, "UiItemToggle", typeof(Toggle));
 		}
 
 		/// <summary>

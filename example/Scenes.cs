@@ -14,6 +14,15 @@ namespace Example
 			Host.RegisterScene("PS3EyeLightTrackerSample", () => new GameObject("PS3EyeLightTrackerSample").AddComponent<PS3EyeLightTrackerSample>());
 		}
 
+		/// <summary>A UI child: a RectTransform and the given components.</summary>
+		public static GameObject Ui(GameObject parent, string name, params System.Type[] components)
+		{
+			var all = new System.Type[components.Length + 1];
+			all[0] = typeof(RectTransform);
+			components.CopyTo(all, 1);
+			return Child(parent, name, all);
+		}
+
 		/// <summary>A child object under parent, keeping its local values.</summary>
 		public static GameObject Child(GameObject parent, string name, params System.Type[] components)
 		{
