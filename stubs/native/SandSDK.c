@@ -143,6 +143,15 @@ static int lookup(unsigned int h, Detector **out)
     return INVALID_PARAMETER;
 }
 
+/* lookup, then INVALID_CALLING for a detector of another kind */
+static int lookupKind(unsigned int h, int kind, Detector **out)
+{
+    int rc = lookup(h, out);
+    if (rc == SUCCESS && source(*out) != kind)
+        return INVALID_CALLING;
+    return rc;
+}
+
 int InitLibrary(void)
 {
     /* (Re)starts the library: detectors made before are forgotten, camera numbers start at 0. */
@@ -297,11 +306,9 @@ int SetCamProperties(const CameraProperty *pProp, unsigned int pIP)
 int RunCam(int w, int h, int camIdx, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_USB, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_USB)
-        return INVALID_CALLING;
     if (w <= 0 || h <= 0 || camIdx < 0)
         return INVALID_PARAMETER;
     d->runWidth = w;
@@ -314,11 +321,9 @@ int RunCam(int w, int h, int camIdx, unsigned int pIP)
 int RunCamPSEye(int w, int h, int fps, const char *usbPath, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_PSEYE, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_PSEYE)
-        return INVALID_CALLING;
     if (!((w == 320 && h == 240) || (w == 640 && h == 480)) || fps <= 0)
         return INVALID_PARAMETER;
     if (!ps3eyeInited)
@@ -373,11 +378,9 @@ int UninitPS3Eye(void)
 int Detect(const void *src, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_PASSIVE, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_PASSIVE)
-        return INVALID_CALLING;
     if (src == NULL)
         return INVALID_PARAMETER;
     d->detected++;
@@ -387,11 +390,9 @@ int Detect(const void *src, unsigned int pIP)
 int GetResults(Result *result, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_PASSIVE, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_PASSIVE)
-        return INVALID_CALLING;
     if (result == NULL)
         return INVALID_PARAMETER;
     memset(result, 0, sizeof *result); /* nothing in view: no tools, no terrain */
@@ -537,11 +538,9 @@ int DetectKC(const void *src, int width, int height, int pixelDataLength, Keysto
 int KinectBlockDetection(unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_KINECT, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_KINECT)
-        return INVALID_CALLING;
     d->running = 1;
     return SUCCESS;
 }
@@ -549,11 +548,9 @@ int KinectBlockDetection(unsigned int pIP)
 int GetColorBlockResults(ColorBlockResult *result, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d), i;
+    int rc = lookupKind(pIP, SRC_KINECT, &d), i;
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_KINECT)
-        return INVALID_CALLING;
     if (result == NULL)
         return INVALID_PARAMETER;
     memset(result, 0, sizeof *result);
@@ -565,11 +562,9 @@ int GetColorBlockResults(ColorBlockResult *result, unsigned int pIP)
 int GetColorCalibrationPosition(ColorCalibPos *pCalibPos, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_KINECT, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_KINECT)
-        return INVALID_CALLING;
     if (pCalibPos == NULL)
         return INVALID_PARAMETER;
     memset(pCalibPos, 0, sizeof *pCalibPos);
@@ -579,11 +574,9 @@ int GetColorCalibrationPosition(ColorCalibPos *pCalibPos, unsigned int pIP)
 int DoColorCalibration(int colorType, unsigned int pIP)
 {
     Detector *d;
-    int rc = lookup(pIP, &d);
+    int rc = lookupKind(pIP, SRC_KINECT, &d);
     if (rc != SUCCESS)
         return rc;
-    if (source(d) != SRC_KINECT)
-        return INVALID_CALLING;
     if (colorType < 0 || colorType > 6) /* RED .. BLACK */
         return INVALID_PARAMETER;
     if (!d->running)
