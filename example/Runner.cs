@@ -71,7 +71,7 @@ namespace Example
 					case "dropdown": Ui(() => Need<Dropdown>(arg).value = (int)Number(rest)); break;
 					case "frames": Host.Step((int)Number(arg)); break;
 					case "seconds": Host.Step((int)Math.Ceiling(Number(arg) / Host.FrameTime - 1e-3)); break;
-					case "show": m_out.WriteLine(Show(arg)); break;
+					case "show": m_out.WriteLine(Show(line.Trim().Substring(parts[0].Length).Trim())); break;
 					case "scene": m_out.WriteLine("scene: " + Host.ActiveScene); break;
 					case "quit": Application.Quit(); break;
 					case "help": m_out.WriteLine(Help); break;

@@ -25,9 +25,6 @@ public class UIMain : MonoBehaviour
 	private float scaleFactor = 2.0F;
 
 	/// <summary>
-	/// JsonUtility writes and reads only serializable types with public fields.
-	/// </summary>
-	/// <summary>
 	/// Sensor 0 is the Kinect V2 depth sensor (sensor 1 is the PS3Eye).
 	/// </summary>
 	public enum SENSOR_DEVICES {
@@ -41,6 +38,9 @@ public class UIMain : MonoBehaviour
 		REALSAND = 2
 	}
 
+	/// <summary>
+	/// JsonUtility writes and reads only serializable types with public fields.
+	/// </summary>
 	[System.Serializable]
 	public class Settings {
 		public int mapMode;

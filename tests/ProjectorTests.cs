@@ -93,10 +93,10 @@ namespace Tests
 			Do("hold LeftShift", "hold Y", "frames 3", "release Y", "release LeftShift");
 			Near(0.97f, S.brightness[0]);
 
-			Do("press Backspace");
-			Assert.Contains("active=False", Show("Game Canvas/Text"));
-			Do("press Backspace");
-			Assert.Contains("active=True", Show("Game Canvas/Text"));
+			Do("press Backspace", "show Game Canvas/Text");
+			Assert.Contains("Game Canvas/Text: active=False", Log.ToString());
+			Do("press Backspace", "show Game Canvas/Text");
+			Assert.Contains("Game Canvas/Text: active=True", Log.ToString());
 			Image image = Find("Game Canvas/Image").GetComponent<Image>();
 			Sprite[] sprites = Find("ProjectorControls").GetComponent<ChangeBkgrd>().sprites;
 			Do("press Return");
