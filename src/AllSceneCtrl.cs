@@ -976,10 +976,10 @@ public class AllSceneCtrl : MonoBehaviour
 				_settings = new UIPS3Eye.Settings();
 			}
 
-            // The key is cameraLocation, not the file index. Add throws if two files share a
-            // location. OpenDetect looks up keys 0 to count-1, so locations outside that range are
-            // never opened.
-            if (!string.IsNullOrEmpty(_settings.usbPath))
+            // The key is cameraLocation, not the file index; of two files with one location the
+            // first counts. OpenDetect looks up keys 0 to count-1, so locations outside that range
+            // are never opened.
+            if (!string.IsNullOrEmpty(_settings.usbPath) && !m_settingsDict.ContainsKey(_settings.cameraLocation))
             {
                 m_maxCameraCount++;
                 m_settingsDict.Add(_settings.cameraLocation, _settings);
@@ -1019,8 +1019,7 @@ public class AllSceneCtrl : MonoBehaviour
 		{
 			return;
 		}
-		// A slot with no matching cameraLocation key is left null, and later calls on that slot
-		// dereference null.
+		// A slot with no matching cameraLocation key is left null; the per-camera calls skip it.
 		if(m_settingsDict.ContainsKey(_index))
 		{
 			if(null == m_detectors[_index])
@@ -1291,6 +1290,11 @@ public class AllSceneCtrl : MonoBehaviour
 		//循环每一个探测器
 		for(int _i = 0;_i < m_maxCameraCount;_i++)
 		{
+			// A camera whose location has no slot leaves that detector null; it gives no input.
+			if(null == m_detectors[_i])
+			{
+				continue;
+			}
 			BufferedOcclusionResult _result;
 			ResultCode _rc = m_detectors[_i].GeBufferedOcclusionResults(out _result);
 			if(_result.frameNum > 0)
@@ -1362,7 +1366,7 @@ public class AllSceneCtrl : MonoBehaviour
 	/// <param name="_index"></param>
 	public void StopDetect(int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}
@@ -1400,7 +1404,7 @@ public class AllSceneCtrl : MonoBehaviour
 	/// <param name="_index"></param>
 	public void SetLightThreshold(uint _threshold, int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}
@@ -1428,7 +1432,7 @@ public class AllSceneCtrl : MonoBehaviour
 	/// <param name="_index"></param>
 	public void SetOcclusionThreshold(uint _threshold, int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}
@@ -1457,7 +1461,7 @@ public class AllSceneCtrl : MonoBehaviour
 	/// <param name="_index"></param>
 	public void SetOcclusionRadius(uint _radius, int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}
@@ -1485,7 +1489,7 @@ public class AllSceneCtrl : MonoBehaviour
 	/// <param name="_index"></param>
 	public void SetLightRadius(uint _radius, int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}
@@ -1512,7 +1516,7 @@ public class AllSceneCtrl : MonoBehaviour
 	/// <param name="_type"></param>
 	public void SetDetectionType(DETECT_FLAG _type, int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}
@@ -1536,7 +1540,7 @@ public class AllSceneCtrl : MonoBehaviour
 	}
 	public void RunDetector(SandSDKWrapper.Resolution _res, int _fps, int _index)
 	{
-		if(DetectIndexIsOut(_index))
+		if(DetectIndexIsOut(_index) || null == m_detectors[_index])
 		{
 			return;
 		}

@@ -213,7 +213,7 @@ public class PS3EyeDocument : MonoBehaviour
     		//convert the bytearray to texture
     		if (bytesPerPixel[i] == 1)			//CV_8UC1
             {
-    			// A new Mat is made every frame for every camera and is never disposed here.
+    			// A new Mat is made every frame for every camera and is disposed once copied.
     			Mat singlechannelMat = new Mat(height, width, CvType.CV_8UC1);
 
                 //put the buffer to the mat
@@ -225,6 +225,7 @@ public class PS3EyeDocument : MonoBehaviour
                 // matToTexture2D converts the one-channel data into the RGBA32 texture created in
                 // Awake.
                 Utils.matToTexture2D(singlechannelMat, tex2D[i]);
+                singlechannelMat.Dispose();
     			tex2D[i].Apply();
     		}
     		else if (bytesPerPixel[i] == 3)		//CV_8UC3
@@ -235,8 +236,11 @@ public class PS3EyeDocument : MonoBehaviour
                 multichannelMat.put(0, 0, frame[i]);
                 // Same vertical flip as the grayscale path, for the same reason.
                 Core.flip(multichannelMat, multichannelMat, 0);
+                // The camera gives BGR; the texture takes RGB.
+                Imgproc.cvtColor(multichannelMat, multichannelMat, Imgproc.COLOR_BGR2RGB);
 
                 Utils.matToTexture2D(multichannelMat, tex2D[i]);
+                multichannelMat.Dispose();
     			tex2D[i].Apply();
             }
 		}

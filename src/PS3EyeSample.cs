@@ -55,7 +55,7 @@ public class PS3EyeSample : MonoBehaviour {
         config.kc.corners[3].x = 1;
         config.kc.corners[3].y = 1;
         config.showDebugWindow = 1;
-        m_detector.SetConfig(config);
+        result = m_detector.SetConfig(config);
         Debug.Log("SetConfig:" + result);
 
         //Run detector

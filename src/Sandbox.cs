@@ -165,6 +165,7 @@ public class Sandbox : MonoBehaviour
 				Utils.texture2DToMat(depthTemp, tmp);
 				Core.flip(tmp, tmp, 1);
 				Utils.matToTexture2D(tmp, depthTemp);
+				tmp.Dispose();
 
 				depthTemp.Apply();
 			}
@@ -175,6 +176,7 @@ public class Sandbox : MonoBehaviour
 				Utils.texture2DToMat(depthTemp, tmp);
 				Core.flip(tmp, tmp, 0);
 				Utils.matToTexture2D(tmp, depthTemp);
+				tmp.Dispose();
 
 				depthTemp.Apply();
 			}
@@ -233,6 +235,7 @@ public class Sandbox : MonoBehaviour
 					Utils.texture2DToMat(heightTexture, src);
 
 					Utils.matToTexture2D(src, this.depthTempH);
+					src.Dispose();
 					this.depthTempH.Apply();
 					output = this.depthTempH;
 				}
@@ -248,6 +251,8 @@ public class Sandbox : MonoBehaviour
 					Core.rotate(src, dst, Core.ROTATE_90_COUNTERCLOCKWISE);
 
 					Utils.matToTexture2D(dst, this.depthTempV);
+					src.Dispose();
+					dst.Dispose();
 					this.depthTempV.Apply();
 					output = this.depthTempV;
 				}
@@ -263,6 +268,8 @@ public class Sandbox : MonoBehaviour
 					Core.rotate(src, dst, Core.ROTATE_180);
 
 					Utils.matToTexture2D(dst, this.depthTempH);
+					src.Dispose();
+					dst.Dispose();
 					this.depthTempH.Apply();
 					output = this.depthTempH;
 				}
@@ -278,6 +285,8 @@ public class Sandbox : MonoBehaviour
 					Core.rotate(src, dst, Core.ROTATE_90_CLOCKWISE);
 
 					Utils.matToTexture2D(dst, this.depthTempV);
+					src.Dispose();
+					dst.Dispose();
 					this.depthTempV.Apply();
 					output = this.depthTempV;
 				}
@@ -411,10 +420,11 @@ public class Sandbox : MonoBehaviour
 			Utils.textureToMat(sourceRt, srcMat);
 
 			Mat scaledSrcMat = new Mat();
-			// The resize always doubles the size, independent of the scale factor used to size
-			// scaledSourceRt. It matches that texture only when the scale factor is 2.
-			Imgproc.resize(srcMat, scaledSrcMat, new Size(w * 2, h * 2));
+			// The resize follows the scale factor used to size scaledSourceRt.
+			Imgproc.resize(srcMat, scaledSrcMat, new Size(scaledW, scaledH));
 			Utils.matToTexture(scaledSrcMat, scaledSourceRt);
+			srcMat.Dispose();
+			scaledSrcMat.Dispose();
 		}
 
 		// Changing the map mode disposes of the old module before a new one is made for the new
@@ -423,6 +433,7 @@ public class Sandbox : MonoBehaviour
 		{
 			defaultModule.CleanUp();
 			defaultModule = null;
+			lastMapMode = -1;
 		}
 
 		// mode

@@ -239,8 +239,9 @@ public class SceneBase : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.C))
         {
-            // Skipping needs at least two active scenes; with one or none the key is ignored.
-            if (m_ASC.GetActiceSceneNum() <= 1)
+            // Skipping needs at least two active scenes and a switching mode (TIME, COUNT or LEVEL);
+            // otherwise the key is ignored.
+            if (m_ASC.GetActiceSceneNum() <= 1 || m_cutMode == CutMode.NOT || m_cutMode == CutMode.NULL)
             {
                 return;
             }

@@ -276,8 +276,8 @@ public class UIKinect : MonoBehaviour
                             // map to the same texture column gives 1. Example: x1=10.0, x2=10.0
                             // gives 1, which the check below turns into 0, leaving an empty rect
                             // rather than a one-unit strip.
-                            mapRect.width = System.Math.Abs(x1-x2+1);
-                            mapRect.height = System.Math.Abs(y1-y2+1);
+                            mapRect.width = System.Math.Abs(x1-x2)+1;
+                            mapRect.height = System.Math.Abs(y1-y2)+1;
                             if (mapRect.width == 1)
                             {
                                 mapRect.width = 0;

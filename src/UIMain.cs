@@ -117,6 +117,8 @@ public class UIMain : MonoBehaviour
 		if(uiTimeout <= 0.0F && Input.GetMouseButtonUp(0) && gameObject.GetComponent<CanvasGroup>().alpha == 0.0F) {
 			uiTimeout = 10f;
 		}
+		// The 10 s run down with the frame time; the overlay hides when they are used up.
+		uiTimeout -= Time.deltaTime;
 
 		// The overlay stays hidden while the timeout is used up or the sandbox start delay is
 		// still running; smoothing is on only while it is hidden.

@@ -254,14 +254,15 @@ public class UIPS3Eye : MonoBehaviour
             }
         }
 
-        // Pads with default slots up to the saved-slot count, so the array holds at least 16
-        // entries. Example: 2 connected cameras give 2 matched slots plus 14 empty ones. Saved
-        // slots for cameras that are not connected are not carried over, so their files are
-        // overwritten with defaults on the next write.
-        for (int i = sl.Count; i < settingsInstances.Length; i++)
+        // Pads with the saved slots that no connected camera took, up to the saved-slot count, so
+        // the array holds at least 16 entries. Example: 2 connected cameras give 2 matched slots
+        // plus 14 others. Cameras that are not connected keep their settings.
+        foreach (Settings s in settingsInstances)
         {
-            Settings s = new Settings();
-            sl.Add(s);
+            if (sl.Count < settingsInstances.Length && !sl.Contains(s))
+            {
+                sl.Add(s);
+            }
         }
         // From here on, slot order is connected devices first, in GetDevices order. The file index
         // written later follows this order, not the earlier file order.
@@ -295,9 +296,9 @@ public class UIPS3Eye : MonoBehaviour
         objButtonCalibrateTR = GameObject.Find("PanelPS3Eye/ButtonCalibrateTR");
         objButtonCalibrateBL = GameObject.Find("PanelPS3Eye/ButtonCalibrateBL");
         objButtonCalibrateBR = GameObject.Find("PanelPS3Eye/ButtonCalibrateBR");
-        // Only slots with a device path get a dropdown entry. This keeps dropdown positions 0..n-1
-        // aligned with the first n slots.
-        for (int i = 0; i < settingsInstances.Length; i++)
+        // Only the connected cameras' slots, the first n, get a dropdown entry. This keeps dropdown
+        // positions 0..n-1 aligned with the first n slots.
+        for (int i = 0; i < devicePath.Length; i++)
         {
             if (settingsInstances[i].usbPath != string.Empty)
             {
@@ -331,7 +332,7 @@ public class UIPS3Eye : MonoBehaviour
         objToggleAutoGain.GetComponent<Toggle>().isOn = settingsInstances[selectedCameraIndex].autoGain;
         objToggleAutoGain.GetComponent<Toggle>().onValueChanged.AddListener(delegate { OnToggleAutoGainValueChanged(); });
 
-        objInputFieldGain.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldGain.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldGain.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].gain.ToString();
         objInputFieldGain.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldGainValueChanged(); });
 
@@ -339,35 +340,35 @@ public class UIPS3Eye : MonoBehaviour
         objToggleAutoWhiteBalance.GetComponent<Toggle>().isOn = settingsInstances[selectedCameraIndex].autoWhiteBalance;
         objToggleAutoWhiteBalance.GetComponent<Toggle>().onValueChanged.AddListener(delegate { OnToggleAutoWhiteBalanceValueChanged(); });
 
-        objInputFieldExposure.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldExposure.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldExposure.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].exposure.ToString();
         objInputFieldExposure.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldExposureValueChanged(); });
 
-        objInputFieldSharpness.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldSharpness.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldSharpness.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].sharpness.ToString();
         objInputFieldSharpness.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldSharpnessValueChanged(); });
 
-        objInputFieldContrast.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldContrast.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldContrast.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].contrast.ToString();
         objInputFieldContrast.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldContrastValueChanged(); });
 
-        objInputFieldBrightness.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldBrightness.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldBrightness.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].brightness.ToString();
         objInputFieldBrightness.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldBrightnessValueChanged(); });
 
-        objInputFieldHue.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldHue.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldHue.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].hue.ToString();
         objInputFieldHue.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldHueValueChanged(); });
 
-        objInputFieldRedBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldRedBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldRedBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].redBalance.ToString();
         objInputFieldRedBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldRedBalanceValueChanged(); });
 
-        objInputFieldBlueBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldBlueBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldBlueBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].blueBalance.ToString();
         objInputFieldBlueBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldBlueBalanceValueChanged(); });
 
-        objInputFieldGreenBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldGreenBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldGreenBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].greenBalance.ToString();
         objInputFieldGreenBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldGreenBalanceValueChanged(); });
 
@@ -615,10 +616,12 @@ public class UIPS3Eye : MonoBehaviour
     /// <summary>
     /// Gain is capped at 63 and the field is rewritten with the capped value. Example: typing 90
     /// stores and shows 63. Values outside 0-255 are narrowed by the byte cast before the cap is
-    /// applied.
+    /// applied. A cleared field (here and in the fields below) stores nothing until a number is
+    /// typed.
     /// </summary>
     public void OnInputFieldGainValueChanged()
     {
+        if (objInputFieldGain.GetComponent<InputField>().text == string.Empty) return;
         byte gain = (byte)int.Parse(objInputFieldGain.GetComponent<InputField>().text);
         gain = gain > 63 ? (byte)63 : gain;
         this.settingsInstances[selectedCameraIndex].gain = gain;
@@ -636,6 +639,7 @@ public class UIPS3Eye : MonoBehaviour
     /// </summary>
     public void OnInputFieldExposureValueChanged()
     {
+        if (objInputFieldExposure.GetComponent<InputField>().text == string.Empty) return;
         byte exposure = (byte)int.Parse(objInputFieldExposure.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].exposure = exposure;
     }
@@ -645,6 +649,7 @@ public class UIPS3Eye : MonoBehaviour
     /// </summary>
     public void OnInputFieldSharpnessValueChanged()
     {
+        if (objInputFieldSharpness.GetComponent<InputField>().text == string.Empty) return;
         byte sharpness = (byte)int.Parse(objInputFieldSharpness.GetComponent<InputField>().text);
         sharpness = sharpness > 63 ? (byte)63 : sharpness;
         this.settingsInstances[selectedCameraIndex].sharpness = sharpness;
@@ -653,36 +658,42 @@ public class UIPS3Eye : MonoBehaviour
 
     public void OnInputFieldContrastValueChanged()
     {
+        if (objInputFieldContrast.GetComponent<InputField>().text == string.Empty) return;
         byte contrast = (byte)int.Parse(objInputFieldContrast.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].contrast = contrast;
     }
 
     public void OnInputFieldBrightnessValueChanged()
     {
+        if (objInputFieldBrightness.GetComponent<InputField>().text == string.Empty) return;
         byte brightness = (byte)int.Parse(objInputFieldBrightness.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].brightness = brightness;
     }
 
     public void OnInputFieldHueValueChanged()
     {
+        if (objInputFieldHue.GetComponent<InputField>().text == string.Empty) return;
         byte hue = (byte)int.Parse(objInputFieldHue.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].hue = hue;
     }
 
     public void OnInputFieldRedBalanceValueChanged()
     {
+        if (objInputFieldRedBalance.GetComponent<InputField>().text == string.Empty) return;
         byte redBalance = (byte)int.Parse(objInputFieldRedBalance.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].redBalance = redBalance;
     }
 
     public void OnInputFieldBlueBalanceValueChanged()
     {
+        if (objInputFieldBlueBalance.GetComponent<InputField>().text == string.Empty) return;
         byte blueBalance = (byte)int.Parse(objInputFieldBlueBalance.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].blueBalance = blueBalance;
     }
 
     public void OnInputFieldGreenBalanceValueChanged()
     {
+        if (objInputFieldGreenBalance.GetComponent<InputField>().text == string.Empty) return;
         byte greenBalance = (byte)int.Parse(objInputFieldGreenBalance.GetComponent<InputField>().text);
         this.settingsInstances[selectedCameraIndex].greenBalance = greenBalance;
     }
@@ -737,7 +748,7 @@ public class UIPS3Eye : MonoBehaviour
         objToggleAutoGain.GetComponent<Toggle>().isOn = settingsInstances[selectedCameraIndex].autoGain;
         objToggleAutoGain.GetComponent<Toggle>().onValueChanged.AddListener(delegate { OnToggleAutoGainValueChanged(); });
 
-        objInputFieldGain.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldGain.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldGain.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].gain.ToString();
         objInputFieldGain.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldGainValueChanged(); });
 
@@ -745,35 +756,35 @@ public class UIPS3Eye : MonoBehaviour
         objToggleAutoWhiteBalance.GetComponent<Toggle>().isOn = settingsInstances[selectedCameraIndex].autoWhiteBalance;
         objToggleAutoWhiteBalance.GetComponent<Toggle>().onValueChanged.AddListener(delegate { OnToggleAutoWhiteBalanceValueChanged(); });
 
-        objInputFieldExposure.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldExposure.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldExposure.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].exposure.ToString();
         objInputFieldExposure.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldExposureValueChanged(); });
 
-        objInputFieldSharpness.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldSharpness.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldSharpness.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].sharpness.ToString();
         objInputFieldSharpness.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldSharpnessValueChanged(); });
 
-        objInputFieldContrast.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldContrast.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldContrast.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].contrast.ToString();
         objInputFieldContrast.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldContrastValueChanged(); });
 
-        objInputFieldBrightness.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldBrightness.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldBrightness.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].brightness.ToString();
         objInputFieldBrightness.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldBrightnessValueChanged(); });
 
-        objInputFieldHue.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldHue.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldHue.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].hue.ToString();
         objInputFieldHue.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldHueValueChanged(); });
 
-        objInputFieldRedBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldRedBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldRedBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].redBalance.ToString();
         objInputFieldRedBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldRedBalanceValueChanged(); });
 
-        objInputFieldBlueBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldBlueBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldBlueBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].blueBalance.ToString();
         objInputFieldBlueBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldBlueBalanceValueChanged(); });
 
-        objInputFieldGreenBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldGreenBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldGreenBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].greenBalance.ToString();
         objInputFieldGreenBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldGreenBalanceValueChanged(); });
 
@@ -831,7 +842,7 @@ public class UIPS3Eye : MonoBehaviour
         objToggleAutoGain.GetComponent<Toggle>().isOn = settingsInstances[selectedCameraIndex].autoGain;
         objToggleAutoGain.GetComponent<Toggle>().onValueChanged.AddListener(delegate { OnToggleAutoGainValueChanged(); });
 
-        objInputFieldGain.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldGain.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldGain.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].gain.ToString();
         objInputFieldGain.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldGainValueChanged(); });
 
@@ -839,35 +850,35 @@ public class UIPS3Eye : MonoBehaviour
         objToggleAutoWhiteBalance.GetComponent<Toggle>().isOn = settingsInstances[selectedCameraIndex].autoWhiteBalance;
         objToggleAutoWhiteBalance.GetComponent<Toggle>().onValueChanged.AddListener(delegate { OnToggleAutoWhiteBalanceValueChanged(); });
 
-        objInputFieldExposure.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldExposure.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldExposure.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].exposure.ToString();
         objInputFieldExposure.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldExposureValueChanged(); });
 
-        objInputFieldSharpness.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldSharpness.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldSharpness.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].sharpness.ToString();
         objInputFieldSharpness.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldSharpnessValueChanged(); });
 
-        objInputFieldContrast.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldContrast.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldContrast.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].contrast.ToString();
         objInputFieldContrast.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldContrastValueChanged(); });
 
-        objInputFieldBrightness.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldBrightness.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldBrightness.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].brightness.ToString();
         objInputFieldBrightness.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldBrightnessValueChanged(); });
 
-        objInputFieldHue.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldHue.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldHue.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].hue.ToString();
         objInputFieldHue.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldHueValueChanged(); });
 
-        objInputFieldRedBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldRedBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldRedBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].redBalance.ToString();
         objInputFieldRedBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldRedBalanceValueChanged(); });
 
-        objInputFieldBlueBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldBlueBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldBlueBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].blueBalance.ToString();
         objInputFieldBlueBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldBlueBalanceValueChanged(); });
 
-        objInputFieldGreenBalance.GetComponent<InputField>().onEndEdit.RemoveAllListeners();
+        objInputFieldGreenBalance.GetComponent<InputField>().onValueChanged.RemoveAllListeners();
         objInputFieldGreenBalance.GetComponent<InputField>().text = settingsInstances[selectedCameraIndex].greenBalance.ToString();
         objInputFieldGreenBalance.GetComponent<InputField>().onValueChanged.AddListener(delegate { OnInputFieldGreenBalanceValueChanged(); });
 

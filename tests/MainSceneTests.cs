@@ -140,6 +140,10 @@ namespace Tests
 			Assert.False(Active("PanelPS3Eye"));
 			Do("mousedown 0", "frames 1", "mouseup 0", "frames 1");
 			Assert.Equal(1f, Alpha);
+			Do("seconds 9.8");
+			Assert.Equal(1f, Alpha);
+			Do("seconds 0.2"); // the 10 s are used up
+			Assert.Equal(0f, Alpha);
 
 			Do("quit");
 			UIMain.Settings app = JsonUtility.FromJson<UIMain.Settings>(File.ReadAllText(P("app.json")));
@@ -393,24 +397,25 @@ namespace Tests
 			Assert.Contains("：\n" + min + "毫米", Show("PanelKinect/InputFieldMin"));
 		}
 
-		[Fact] // rule: ps3eyeN.json are read back by usbPath, connected cameras first
+		[Fact] // rule: ps3eyeN.json are read back by usbPath, connected cameras first, unconnected ones kept
 		public void SavedSlots_AreMatchedByUsbPath()
 		{
 			File.WriteAllText(P("ps3eye0.json"), "{\"usbPath\":\"usb-ps3eye-9\",\"gain\":11}");
-			File.WriteAllText(P("ps3eye4.json"), "{\"usbPath\":\"usb-ps3eye-1\",\"gain\":33,\"rotate\":2,\"tl\":{\"x\":5,\"y\":6}}");
+			File.WriteAllText(P("ps3eye4.json"), "{\"usbPath\":\"usb-ps3eye-1\",\"gain\":100,\"rotate\":2,\"tl\":{\"x\":5,\"y\":6}}");
 			Load(2);
 			ShowOverlay();
+			Assert.Equal(2, Find("PanelPS3Eye/DropdownPS3Eye").GetComponent<Dropdown>().options.Count);
 			Assert.Equal(20, Ps3.GetGain(0));
-			Assert.Equal((33, 2), (Ps3.GetGain(1), Ps3.GetRotate(1)));
+			Assert.Equal((100, 2), (Ps3.GetGain(1), Ps3.GetRotate(1)));
 			Assert.Equal(new Vector2(5, 6), Ps3.GetTL(1));
 			Assert.Equal(new Vector2(640, 480), Ps3.GetBR(1)); // missing fields keep their defaults
-			Do("dropdown PanelPS3Eye/DropdownPS3Eye 1");
-			Assert.Contains("text=\"33\"", Show("PanelPS3Eye/InputFieldGain"));
+			Do("dropdown PanelPS3Eye/DropdownPS3Eye 1"); // filling the fields writes nothing back
+			Assert.Contains("text=\"100\"", Show("PanelPS3Eye/InputFieldGain"));
 
 			Do("quit");
 			Assert.Equal("usb-ps3eye-0", Saved(P("ps3eye0.json")).usbPath);
-			Assert.Equal(("usb-ps3eye-1", 33), (Saved(P("ps3eye1.json")).usbPath, (int)Saved(P("ps3eye1.json")).gain));
-			Assert.Equal(string.Empty, Saved(P("ps3eye4.json")).usbPath); // an unconnected camera's slot is not kept
+			Assert.Equal(("usb-ps3eye-1", 100), (Saved(P("ps3eye1.json")).usbPath, (int)Saved(P("ps3eye1.json")).gain));
+			Assert.Equal(("usb-ps3eye-9", 11), (Saved(P("ps3eye2.json")).usbPath, (int)Saved(P("ps3eye2.json")).gain));
 		}
 
 		[Theory] // rule: the pixel work: the view's shape and where the frame's top-left quadrant shows per rotation

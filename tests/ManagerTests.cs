@@ -202,6 +202,18 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
+		[Fact] // job 6: a camera whose location has no slot (1 of 1), and a second file with that location
+		public void StartButton_CameraLocationOutsideTheCountOpensNoDetectorAndRuns()
+		{
+			CameraFile(1, "usb-ps3eye-0");
+			File.WriteAllText(Path.Combine(Persistent, "ps3eye2.json"), "{\"usbPath\":\"usb-ps3eye-1\",\"cameraLocation\":1}");
+			AllSceneCtrl ctrl = Play("1,0,0", cameras: 0);
+			Do("frames 2");
+			Assert.Equal("FruitTime", Host.ActiveScene);
+			Assert.Equal(new PS3EyeDetector[1], ctrl.m_detectors);
+			Assert.Equal(0, Host.ExceptionCount);
+		}
+
 		[Theory] // job 6
 		[InlineData(false, true)]
 		[InlineData(true, false)]

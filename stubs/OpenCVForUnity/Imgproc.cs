@@ -1,11 +1,28 @@
-// Stand-in for OpenCVForUnity's Imgproc (OpenCV's imgproc module): resize only, bilinear like
-// OpenCV's default INTER_LINEAR (pixel centres aligned, edges clamped), in plain C#.
+// Stand-in for OpenCVForUnity's Imgproc (OpenCV's imgproc module): resize, bilinear like OpenCV's
+// default INTER_LINEAR (pixel centres aligned, edges clamped), and the BGR to RGB swap, in plain C#.
 using System;
 
 namespace OpenCVForUnity
 {
     public class Imgproc
     {
+        public const int COLOR_BGR2RGB = 4;
+
+        // Only COLOR_BGR2RGB: the first and third channel of each 3-channel pixel change places.
+        public static void cvtColor(Mat src, Mat dst, int code)
+        {
+            if (code != COLOR_BGR2RGB || src.channels() != 3)
+                throw new NotSupportedException("the Imgproc stand-in converts 3-channel BGR to RGB only");
+            byte[] to = (byte[])src.data.Clone();
+            for (int i = 0; i < to.Length; i += 3)
+            {
+                to[i] = src.data[i + 2];
+                to[i + 2] = src.data[i];
+            }
+            dst.create(src.rows(), src.cols(), src.type());
+            dst.data = to;
+        }
+
         // dst is (re)allocated to dsize; src and dst may be the same Mat.
         public static void resize(Mat src, Mat dst, Size dsize)
         {
