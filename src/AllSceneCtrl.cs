@@ -1036,7 +1036,7 @@ public class AllSceneCtrl : MonoBehaviour
 			m_detectors[_index].GetConfig(out _config);
 
 			//手、脚模式
-			_config.detectionType = 3;
+			_config.detectionType = (uint)DETECT_FLAG.DETECTION_OCCLUSION_ENVELOPE;
 
 			_config.occlusionRadius = 10;
 			_config.occlusionThreshold = 20;

@@ -210,7 +210,7 @@ public class SandSDKWrapper : MonoBehaviour {
 				// Active Kinect mode always uses 512x424, whatever resolution was passed in.
 				ret = (ResultCode)CreateImageProcessor(512, 424, (int)DATA_TYPE.SELF_COLLECT_KINECT, detNative);
                 Debug.Log("CreateDetector:" + ret);
-                if ((int)ret != 0)
+                if (ret != ResultCode.SUCCESS)
                     return ret;
 				detector = new KinectColorBlockDetector();
 				// CreateImageProcessor writes the native handle into detNative, and that handle is
@@ -226,7 +226,7 @@ public class SandSDKWrapper : MonoBehaviour {
 			// then be given ushort frames of width*height values.
 			ret = (ResultCode)CreateImageProcessor(width, height, (int)DATA_TYPE.DEPTH_16, detNative);
             Debug.Log("CreateDetector:" + ret);
-            if ((int)ret != 0)
+            if (ret != ResultCode.SUCCESS)
                 return ret;
             detector = new PassiveDetector();
 			Handle passiveHd = (Handle) Marshal.PtrToStructure(detNative, typeof(Handle));
@@ -243,7 +243,7 @@ public class SandSDKWrapper : MonoBehaviour {
 			// camera itself and produces 8-bit infrared.
 			ret = (ResultCode)CreateImageProcessor(width, height, (int)DATA_TYPE.SELF_COLLECT_PSEYE | (int)DATA_TYPE.INFRARED_8, detNative);
             Debug.Log("CreateDetector:" + ret);
-            if ((int)ret != 0)
+            if (ret != ResultCode.SUCCESS)
                 return ret;
 			detector = new PS3EyeDetector();
 			Handle hd = (Handle)Marshal.PtrToStructure(detNative, typeof(Handle));
@@ -258,7 +258,7 @@ public class SandSDKWrapper : MonoBehaviour {
 		    // 0x1000 | 0x11 = 0x1011, meaning generic self-capture with 8-bit infrared data.
 		    ret = (ResultCode)CreateImageProcessor(width, height, (int)DATA_TYPE.SELF_COLLECT | (int)DATA_TYPE.INFRARED_8, detNative);
             Debug.Log("CreateDetector:" + ret);
-            if ((int)ret != 0)
+            if (ret != ResultCode.SUCCESS)
                 return ret;
 
             detector = new USBCamDetector();

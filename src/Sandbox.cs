@@ -84,7 +84,7 @@ public class Sandbox : MonoBehaviour
 		objOutputView = GameObject.Find("OutputView");
 
 		// set output view dimension
-		if (mainSettings.GetSensorDevice() == 0)
+		if (mainSettings.GetSensorDevice() == (int)UIMain.SENSOR_DEVICES.KINECTV2)
 		{
 			objOutputView.transform.localScale = new Vector3(192, 159, 1);
 		}
@@ -127,7 +127,7 @@ public class Sandbox : MonoBehaviour
 		}
 
 		Texture2D heightTexture = null;
-		if (mainSettings.GetSensorDevice() == 0)
+		if (mainSettings.GetSensorDevice() == (int)UIMain.SENSOR_DEVICES.KINECTV2)
 		{
 			heightTexture = this.objDepthDocument.GetDepthTexture();
 		}
@@ -144,7 +144,7 @@ public class Sandbox : MonoBehaviour
 
 		Texture2D output = null;
 
-		if (mainSettings.GetSensorDevice() == 0)
+		if (mainSettings.GetSensorDevice() == (int)UIMain.SENSOR_DEVICES.KINECTV2)
 		{
 			// Sized from the first frame only; a later frame of another size would not match this
 			// buffer.
@@ -374,7 +374,7 @@ public class Sandbox : MonoBehaviour
 			float dx = (crPoint.x - ltPoint.x) / (brPoint.x - ltPoint.x) * w;
 			float dy = (crPoint.y - ltPoint.y) / (brPoint.y - ltPoint.y) * h;
 
-			if (mainSettings.GetSensorDevice() == 0)
+			if (mainSettings.GetSensorDevice() == (int)UIMain.SENSOR_DEVICES.KINECTV2)
 			{
 				Rect rcMap = kinectSettings.GetMapRect();
 				// An empty map rectangle means no limit; otherwise hits outside it stay at -1,
@@ -441,7 +441,7 @@ public class Sandbox : MonoBehaviour
 		// Only mode 2 has a module; other modes only show the source image.
 		switch (mode)
 		{
-			case 2:
+			case (int)UIMain.MAP_MODE.REALSAND:
 			{
 				if(lastMapMode != mainSettings.GetMapMode())
 				{
@@ -456,7 +456,7 @@ public class Sandbox : MonoBehaviour
 			break;
 		}
 
-		if (mainSettings.GetSensorDevice() == 0)
+		if (mainSettings.GetSensorDevice() == (int)UIMain.SENSOR_DEVICES.KINECTV2)
 		{
 			// Negative offsets move the camera against the settings, so the picture shifts in the
 			// set direction. Zoom is applied as the z offset.

@@ -137,7 +137,7 @@ public class UIMain : MonoBehaviour
 			objDropDownSensor.SetActive(true);
 			// Sensor 0 shows the Kinect panel and sensor 1 the PS3Eye panel. Any other value
 			// leaves both panels as they were.
-			if(settingsInstance.sensor == 0) {
+			if(settingsInstance.sensor == (int)SENSOR_DEVICES.KINECTV2) {
 				objPanelPS3Eye.SetActive(false);
 				objPanelKinect.SetActive(true);
 			} else if (settingsInstance.sensor == 1) {
@@ -146,7 +146,7 @@ public class UIMain : MonoBehaviour
 			}
 		}
 
-		settingsInstance.mapMode = 2;
+		settingsInstance.mapMode = (int)MAP_MODE.REALSAND;
 		objDropDownMode.GetComponent<Dropdown>().onValueChanged.RemoveAllListeners();
 		objDropDownMode.GetComponent<Dropdown>().value = settingsInstance.mapMode;
 

@@ -422,7 +422,7 @@ public class UIPS3Eye : MonoBehaviour
 
             // With no device, or when map mode is not 2, all controls are disabled. The return
             // also skips drag and corner input for that frame.
-            if (GameObject.Find("Main Camera").GetComponent<PS3EyeDocument>().GetDevices().Length == 0 || objCanvas.GetComponent<UIMain>().GetMapMode() != 2)
+            if (GameObject.Find("Main Camera").GetComponent<PS3EyeDocument>().GetDevices().Length == 0 || objCanvas.GetComponent<UIMain>().GetMapMode() != (int)UIMain.MAP_MODE.REALSAND)
             {
                 objDropDownPS3Eye.GetComponent<Dropdown>().interactable = false;
                 objDropdownCamLoc.GetComponent<Dropdown>().interactable = false;
