@@ -575,7 +575,7 @@ public class AllSceneCtrl : MonoBehaviour
             // The game time is stored in seconds and shown in minutes. 180 shows as 3. Integer
             // division drops any leftover seconds.
             m_uiTimeInputField.text = (m_sceneDatas.m_gameTime/60).ToString();
-            m_uiCountInputField.text = (m_sceneDatas.m_gameCount).ToString();
+            m_uiCountInputField.text = m_sceneDatas.m_gameCount.ToString();
             // A saved group outside 0..6 falls back to group 0 so that one toggle is always on.
             if (m_sceneDatas.m_mode >= 0 && m_sceneDatas.m_mode < m_groupNum)
             {
@@ -1229,9 +1229,8 @@ public class AllSceneCtrl : MonoBehaviour
 		Random.InitState(System.DateTime.Now.Millisecond);
 		DG.Tweening.DOTween.Init(false, false, DG.Tweening.LogBehaviour.ErrorsOnly);
 
-		ResultCode _rc = ResultCode.UNKNOWN_ERROR;
-		_rc = SandSDKWrapper.InitLib();
-		_rc = PS3EyeDetector.InitPS3eyeDriver();
+		SandSDKWrapper.InitLib();
+		PS3EyeDetector.InitPS3eyeDriver();
 
 		// With no scene selected, nothing is loaded and no detector is created.
 		if(m_actSceneNames.Count > 0)
@@ -1296,7 +1295,7 @@ public class AllSceneCtrl : MonoBehaviour
 				continue;
 			}
 			BufferedOcclusionResult _result;
-			ResultCode _rc = m_detectors[_i].GeBufferedOcclusionResults(out _result);
+			m_detectors[_i].GeBufferedOcclusionResults(out _result);
 			if(_result.frameNum > 0)
 			{
 
@@ -1370,7 +1369,7 @@ public class AllSceneCtrl : MonoBehaviour
 		{
 			return;
 		}
-		ResultCode _rc = m_detectors[_index].Stop();
+		m_detectors[_index].Stop();
 	}
 	/// <summary>
 	/// 关闭所有探测器

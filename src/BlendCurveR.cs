@@ -28,7 +28,7 @@ public class BlendCurveR : MonoBehaviour
 			{
 				// Sample i spans the blend width over 0 to 255 on x; with an offset of 4 the
 				// targets are 0, 85, 170 and 255.
-				float v = (float)(i)/(float)(sz-1)*255f;
+				float v = (float)i/(sz-1)*255f;
 				int which = -1;
 				float nearestDiff = float.MaxValue;
 				

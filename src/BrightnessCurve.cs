@@ -24,7 +24,7 @@ public class BrightnessCurve : MonoBehaviour
 		// is nearest to i itself.
 		for (int i = 0; i < settings.brightnessCurvePts.Length; i++)
 		{
-			float v = (float)(i);
+			float v = i;
 			int which = -1;
 			float nearestDiff = float.MaxValue;
 			

@@ -54,7 +54,7 @@ public class CalcCurve : MonoBehaviour
 				{
 					for (int i=0; i<=steps; i++) 
 					{
-						float t = (float)i/(float)steps;
+						float t = (float)i/steps;
 						
 						// Segment k fills its own block, starting at k × 513, so a segment's end
 						// and the next one's start both appear.

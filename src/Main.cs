@@ -357,7 +357,7 @@ void Update()
 
       Debug.Log(loadedData);
       // A missing JSON field leaves that member at its default, for example an empty array.
-      settings = (Settings)JsonUtility.FromJson<Settings>(loadedData);
+      settings = JsonUtility.FromJson<Settings>(loadedData);
     }
     else
     {

@@ -17,10 +17,10 @@ public class SandboxController : MonoBehaviour {
 	        this.lastSensorDevice = this.mainSettings.GetSensorDevice();
 	        // CleanUp runs before the component is destroyed, so its textures and module are
 	        // released rather than leaked.
-	        Sandbox sanbox = GameObject.Find("OutputView").GetComponent<Sandbox>();
-	        if(sanbox != null) {
-	            sanbox.CleanUp ();
-                DestroyImmediate(sanbox);
+	        Sandbox sandbox = GameObject.Find("OutputView").GetComponent<Sandbox>();
+	        if(sandbox != null) {
+	            sandbox.CleanUp ();
+                DestroyImmediate(sandbox);
 	        }
 	        GameObject.Find("OutputView").AddComponent<Sandbox>();
 	    }

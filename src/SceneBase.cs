@@ -120,13 +120,13 @@ public class SceneBase : MonoBehaviour
         // quads or two offsets for 3, e.g. 3072 - 2x64 = 2944.
         if (Camera.main.targetTexture != null)
         {
-            GameObject Q = GameObject.Find("QuadFull");
+            GameObject quadFull = GameObject.Find("QuadFull");
             m_outputSize.x = Camera.main.targetTexture.width;
-            if (Q != null) {
-                Main m = Q.GetComponent<Main>();
+            if (quadFull != null) {
+                Main main = quadFull.GetComponent<Main>();
                 Debug.Log("QuadFull Found!");
-                float offsetX = m.settingsInstance.offset;
-                int cnt = m.cnt;
+                float offsetX = main.settingsInstance.offset;
+                int cnt = main.cnt;
                 if (cnt == 2){ m_outputSize.x = Camera.main.targetTexture.width - offsetX; }
                 else if (cnt == 3) { m_outputSize.x = Camera.main.targetTexture.width - offsetX*2.0f; }
                 Debug.Log("m_outputSize.x:" + m_outputSize.x + "Camera.main.targetTexture.width:" + Camera.main.targetTexture.width + "SettingOffset:" + offsetX);
@@ -149,8 +149,8 @@ public class SceneBase : MonoBehaviour
         // m_hasSound.
         if (m_hasSound)
         {
-            GameObject tmp = Resources.Load<GameObject>("SceneManager/Prefabs/InputSound");
-            GameObject soundObject = Instantiate(tmp, transform);
+            GameObject soundPrefab = Resources.Load<GameObject>("SceneManager/Prefabs/InputSound");
+            GameObject soundObject = Instantiate(soundPrefab, transform);
             m_inputSound = soundObject.GetComponent<AudioSource>();
             m_inputSound.volume = m_ASC.GetSoundVolume();
         }
@@ -171,19 +171,19 @@ public class SceneBase : MonoBehaviour
 
         SetInputSound();
 
-        Circle[][] tmpCircle = m_ASC.GetInput();
-        if (tmpCircle != null)
+        Circle[][] cameraInputs = m_ASC.GetInput();
+        if (cameraInputs != null)
         {
-            for (int i = 0; i < tmpCircle.Length; i++)
+            for (int i = 0; i < cameraInputs.Length; i++)
             {
                 // Groups from the detector may be null; those are skipped rather than failing.
-                if (tmpCircle[i] == null)
+                if (cameraInputs[i] == null)
                 {
                     continue;
                 }
-                for (int j = 0; j < tmpCircle[i].Length; j++)
+                for (int j = 0; j < cameraInputs[i].Length; j++)
                 {
-                    m_inputs.Add(tmpCircle[i][j]);
+                    m_inputs.Add(cameraInputs[i][j]);
                 }
             }
         }
@@ -393,8 +393,8 @@ public class SceneBase : MonoBehaviour
     protected Orientation ReSetOrientationByPlayer()
     {
         FindAllSceneCtrl();
-        Orientation _tmpOrientation = m_ASC.GetPlayerOrientation();
-        m_ASC.SetOrientation(_tmpOrientation);
-        return _tmpOrientation;
+        Orientation _orientation = m_ASC.GetPlayerOrientation();
+        m_ASC.SetOrientation(_orientation);
+        return _orientation;
     }
 }
