@@ -90,7 +90,7 @@ namespace Tests
 			Environment.SetEnvironmentVariable("KINECT_DEPTH_FILE", null);
 		}
 
-		[Fact] // job 14
+		[Fact]
 		public void Capture_CamerasGiveFlippedTexturesAndTakeThePanelSettings()
 		{
 			Load(2);
@@ -117,7 +117,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 15
+		[Fact]
 		public void Overlay_HiddenDuringTheDelayShownByAClickHiddenByTimeout()
 		{
 			File.WriteAllText(P("app.json"), "{\"mapMode\":0,\"sensor\":0}");
@@ -151,7 +151,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 16
+		[Fact]
 		public void Ps3Panel_ListsCamerasAndEachControlSetsTheChosenSlot()
 		{
 			Load(2);
@@ -195,7 +195,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 16: no camera
+		[Fact] // no camera
 		public void Ps3Panel_WithNoCameraEveryControlIsDisabled()
 		{
 			Load(0);
@@ -213,7 +213,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 17
+		[Fact]
 		public void Corners_ClicksMarkInImagePixelsAndDragsMoveTheView()
 		{
 			Load(1);
@@ -247,7 +247,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 18 (reached from the manager, as job 10 leads there; the OK button goes back, job 13)
+		[Fact] // reached from the manager; the OK button goes back
 		public void Saving_OkButtonLeavesMainSceneAndWritesEverySlot()
 		{
 			Load(2, viaManager: true);
@@ -269,7 +269,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 19
+		[Fact]
 		public void SandboxView_ShowsTheDoubledFrameAfterTheDelayWithCornersAndCamera()
 		{
 			Load(1);
@@ -317,7 +317,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 20
+		[Fact]
 		public void KinectPanel_SlidersSetTheDepthRangeAndAreSaved()
 		{
 			// A depth frame whose top row is 2250 mm and the rest have no reading.
@@ -349,7 +349,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 20: reset
+		[Fact] // reset
 		public void KinectPanel_ResetRestoresTheDefaults()
 		{
 			Load(1);

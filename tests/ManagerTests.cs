@@ -71,9 +71,7 @@ namespace Tests
 
 		static void Near(float expected, float actual) => Assert.InRange(actual, expected - 1e-4f, expected + 1e-4f);
 
-		// ---- jobs ----
-
-		[Theory] // job 1
+		[Theory]
 		[InlineData(null)]
 		[InlineData("ABCD-EFGH-1234")]
 		public void Start_RegistrationIsRefusedAndOnlyTheRegisterFormShows(string storedCode)
@@ -89,7 +87,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 2
+		[Fact]
 		public void EnteredCode_IsRefusedAndTheMenuStaysLocked()
 		{
 			Runner.Start("Manager");
@@ -109,7 +107,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Theory] // job 3
+		[Theory]
 		[InlineData(1, "UiWallToggle")]
 		[InlineData(9, "UiGroundToggle")]
 		public void Menu_ShowsTheSavedRunDataAndCountsCamerasWithAUsbPath(int mode, string groupToggle)
@@ -131,7 +129,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 4
+		[Fact]
 		public void SceneList_RowsPerGroupKeepTheirTicksAndSelectAll()
 		{
 			RunData(1, 60, ground: "0,1,0");
@@ -156,7 +154,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 5
+		[Fact]
 		public void SettingsPanel_ShowsAndHidesAndSetsThresholdAndOrientation()
 		{
 			AllSceneCtrl ctrl = StartBehindLicence();
@@ -175,7 +173,7 @@ namespace Tests
 			Assert.Equal("200", Saved("LightThreshold"));
 		}
 
-		[Theory] // job 6
+		[Theory]
 		[InlineData(0, 0.25f, 0.25f)]
 		[InlineData(1, 160f / 480f, 120f / 640f)]
 		public void StartButton_SavesConfiguresTheCamerasAndLoadsTheFirstTickedScene(int rotate, float x, float y)
@@ -202,7 +200,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 6: a camera whose location has no slot (1 of 1), and a second file with that location
+		[Fact] // a camera whose location has no slot (1 of 1), and a second file with that location
 		public void StartButton_CameraLocationOutsideTheCountOpensNoDetectorAndRuns()
 		{
 			CameraFile(1, "usb-ps3eye-0");
@@ -214,7 +212,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Theory] // job 6
+		[Theory]
 		[InlineData(false, true)]
 		[InlineData(true, false)]
 		public void StartButton_WithoutCameraOrTickedSceneLoadsNothing(bool camera, bool tick)
@@ -229,7 +227,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 7 (TIME): MM:SS countdown, the switch at zero, key C, F1
+		[Fact] // TIME: MM:SS countdown, the switch at zero, key C, F1
 		public void TimeMode_CountsDownSwitchesAtZeroSkipsWithCAndF1GoesBack()
 		{
 			Play("1,1,0", time: 62);
@@ -260,7 +258,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 7 (NOT): one ticked scene neither counts down nor switches
+		[Fact] // NOT: one ticked scene neither counts down nor switches
 		public void OneTickedScene_NeverSwitches()
 		{
 			AllSceneCtrl ctrl = Play("1,0,0", time: 1);
@@ -273,7 +271,7 @@ namespace Tests
 			Assert.Equal(SceneBase.CutMode.NOT, Field<SceneBase.CutMode>(ctrl, "m_cutMode"));
 		}
 
-		[Fact] // job 7 (COUNT, LEVEL)
+		[Fact] // COUNT and LEVEL
 		public void CountAndLevelModes_SwitchOnTheNthStartOnPassAndRestart()
 		{
 			Play("0,1,1", count: 3);
@@ -305,7 +303,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 8: camera i of n maps x to (i + x) / n; points outside 0..1 are dropped; the hit sound plays
+		[Fact] // camera i of n maps x to (i + x) / n; points outside 0..1 are dropped; the hit sound plays
 		public void Touches_ReachTheGameSceneMappedAcrossTheCameras()
 		{
 			Touches("0 0.5 0.25 3", "1 0.5 0.75 4", "1 1.5 0.5 2", "0 0.2 -0.1 1");
@@ -317,7 +315,7 @@ namespace Tests
 			Assert.Equal(SceneBase.GameState.PLAY, Game.GamePlayState);
 		}
 
-		[Fact] // job 8: NOPLAY turns PLAY after m_playTime of touches, PLAY turns NOPLAY after m_noPlayTime without
+		[Fact] // NOPLAY turns PLAY after m_playTime of touches, PLAY turns NOPLAY after m_noPlayTime without
 		public void PlayState_FollowsHowLongTouchesLastOrStayAway()
 		{
 			CameraFile(0, "usb-ps3eye-0");
@@ -342,7 +340,7 @@ namespace Tests
 			public override void Init(SceneBase scene) { base.Init(scene); m_pause = true; }
 		}
 
-		[Fact] // job 8: the score is clamped at 0 and frozen while the add-mode manager is paused
+		[Fact] // the score is clamped at 0 and frozen while the add-mode manager is paused
 		public void Score_IsClampedAtZeroAndFrozenWhilePaused()
 		{
 			Play("1,0,0");
@@ -362,7 +360,7 @@ namespace Tests
 			Assert.Equal(0u, Game.Score);
 		}
 
-		[Fact] // job 9
+		[Fact]
 		public void HoldingUOrD_ChangesTheHitVolumeWhichIsSaved()
 		{
 			AllSceneCtrl ctrl = Play("1,0,0");
@@ -375,7 +373,7 @@ namespace Tests
 			Near(0.3f, float.Parse(Saved("Sound"), CultureInfo.InvariantCulture));
 		}
 
-		[Fact] // job 12
+		[Fact]
 		public void ExitButton_QuitsAndSavesTheRunData()
 		{
 			StartBehindLicence();
@@ -387,7 +385,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Theory] // jobs 10 and 11
+		[Theory]
 		[InlineData("AdjustButton", "MainScene")]
 		[InlineData("TwoDisplayAdjButton", "TwinProjector")]
 		[InlineData("ThreeDisplayAdjButton", "TriProjector")]
@@ -400,7 +398,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 13 and the RunData.xml read back
+		[Fact]
 		public void SettingComplete_SavesAndStartsTheManagerAfreshWhichReadsTheRunDataBack()
 		{
 			AllSceneCtrl first = StartBehindLicence();
@@ -425,7 +423,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 27
+		[Fact]
 		public void GameScene_StartUpConfiguresTheDetectorsModeOrientationAndOutputSize()
 		{
 			File.WriteAllText(Path.Combine(Persistent, "projectors2.json"), "{\"offset\":64}");

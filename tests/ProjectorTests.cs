@@ -17,7 +17,7 @@ namespace Tests
 		/// <summary>Adjust point i (L, point, R per control point) of a curve editor.</summary>
 		static GameObject Handle(string curve, int i) => Curve(curve).GetComponent<AdjustCurve>().adjustPoints[i];
 
-		/// <summary>The scene loaded directly (its own jobs need no manager); two frames run its Start and Update.</summary>
+		/// <summary>The scene loaded directly (its own scripts need no manager); two frames run its Start and Update.</summary>
 		void Load(string scene)
 		{
 			Host.LoadScene(scene);
@@ -41,7 +41,7 @@ namespace Tests
 		static void Near(float expected, float actual, float within = 1e-3f) => Assert.InRange(actual, expected - within, expected + within);
 		static void Near(float x, float y, Vector2 actual) { Near(x, actual.x); Near(y, actual.y); }
 
-		[Fact] // job 21
+		[Fact]
 		public void Split_StripsCamerasAndQuadsFollowTheSettings()
 		{
 			Load("TriProjector");
@@ -71,7 +71,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 22 (and job 11 / 13 around it: reached from the manager, Esc goes back)
+		[Fact] // reached from the manager, Esc goes back
 		public void Keys_AdjustTheChosenProjectorAndEscReturnsToTheManager()
 		{
 			StartBehindLicence();
@@ -111,7 +111,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 23
+		[Fact]
 		public void BlendOffsetDrag_OnTheLeftImageWidensTheBlend()
 		{
 			Load("TwinProjector");
@@ -126,7 +126,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 24
+		[Fact]
 		public void CurveEditing_ClickSelectsArrowsAndDragsMoveAndTheCurvesAreSampled()
 		{
 			Load("TwinProjector");
@@ -176,7 +176,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 25
+		[Fact]
 		public void SettingsFile_SavedOnUnloadAndReadOnTheNextLoad()
 		{
 			Load("TwinProjector");
@@ -197,7 +197,7 @@ namespace Tests
 			Assert.Equal(0, Host.ExceptionCount);
 		}
 
-		[Fact] // job 26
+		[Fact]
 		public void Displays_ActivatedAndQuadMarksHiddenOutsideTheProjectorScenes()
 		{
 			Host.DisplayCount = 3;
